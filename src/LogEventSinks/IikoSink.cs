@@ -1,4 +1,5 @@
 using System;
+using Resto.Front.Api;
 using Serilog.Core;
 using Serilog.Events;
 
