@@ -47,7 +47,7 @@ namespace Plugin
                 // Logged at Warning so the sink writes it to the terminal log; it stays below the
                 // Sentry event threshold.
                 Log.Warning(
-                    $"Start project:{{ProjectName}}, version:{{ReleaseVersion}}, env:{{ReleaseType}}",
+                    "Start project:{ProjectName}, version:{ReleaseVersion}, env:{ReleaseType}",
                     Consts.ProjectName,
                     Consts.ReleaseVersion,
                     Consts.ReleaseType);
