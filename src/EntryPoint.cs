@@ -97,15 +97,15 @@ namespace Plugin
                 .CreateLogger();
         }
 
-        private static void AddIikoTags(SentrySerilogOptions item)
+        private static void AddIikoTags(SentrySerilogOptions options)
         {
             var term = PluginContext.Operations.GetHostTerminal();
-            item.DefaultTags.Add("TerminalId", term.Id.ToString());
-            item.DefaultTags.Add("TerminalName", term.Name);
+            options.DefaultTags.Add("TerminalId", term.Id.ToString());
+            options.DefaultTags.Add("TerminalName", term.Name);
 
             var rest = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", rest.Name);
-            item.DefaultTags.Add("DepartmentCode", rest.DepartmentCode);
+            options.DefaultTags.Add("RestaurantName", rest.Name);
+            options.DefaultTags.Add("DepartmentCode", rest.DepartmentCode);
         }
 
         /// <summary>
